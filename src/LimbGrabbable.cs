@@ -124,6 +124,8 @@ public class LimbGrabbable : Grabbable
     {
         RippedOff();
         base.Drop();
+        // A released limb lies loose, free to be grabbed whatever its socket allowed.
+        Available = true;
     }
     void RippedOff()
     {
