@@ -121,10 +121,7 @@ public class JobTests : SceneTest
     public void Table_TakesADroppedNPCOnItsHandleAndOpensItsSocketsUntilItIsPickedUp()
     {
         var table = Get<Table>("Table");
-        Player.transform.position = new Vector3(-3, 0, 1.8f);
-        Press(KeyCode.E);
-        HoldOver(-5, -2);
-        Press(KeyCode.E);
+        Carry(NPC1, -5, -2);
 
         Assert.Equal(table.Handle.position.ToString(), NPC1.transform.position.ToString());
         Assert.False(table.Available());
@@ -147,10 +144,7 @@ public class JobTests : SceneTest
     [Fact]
     public void LimbSurgery_GrabbingTearsALimbOffAndDroppingNearAFreeSocketAttachesItMirrored()
     {
-        Player.transform.position = new Vector3(-3, 0, 1.8f);
-        Press(KeyCode.E);
-        HoldOver(-5, -2);
-        Press(KeyCode.E);
+        Carry(NPC1, -5, -2);
         var left = Get<LimbConnector>("LeftArmSocket");
         var right = Get<LimbConnector>("RightArmSocket");
         var rightArm = right.Limb;
@@ -182,10 +176,7 @@ public class JobTests : SceneTest
         Run(1);
         var limbs = ((LimbConnector[])Field(NPC2, "_limbHolders")).Select(c => c.Limb).ToList();
         var npc = NPC2;
-        Player.transform.position = new Vector3(3, 0, 1.8f);
-        Press(KeyCode.E);
-        HoldOver(5, -2);
-        Press(KeyCode.E);
+        Carry(NPC2, 5, -2);
         Run(1);
 
         Assert.False(npc.Available);
@@ -205,9 +196,7 @@ public class JobTests : SceneTest
     [Fact]
     public void ToBattle_AHealedNPCWalksToTheBattleFieldAndGetsItsStatsAndIcon()
     {
-        PickUpItem();
-        HoldOver(-3, 3);
-        Press(KeyCode.E);
+        DropItemOn(NPC1);
         Run(600);
 
         Assert.False(NPC1.gameObject.activeSelf);
@@ -220,9 +209,7 @@ public class JobTests : SceneTest
     [Fact]
     public void Battle_IconsMarchTheFrontNPCFightsAndAFallenNPCComesBackBleeding()
     {
-        PickUpItem();
-        HoldOver(-3, 3);
-        Press(KeyCode.E);
+        DropItemOn(NPC1);
         Run(600);
         var icon = NPC1.Stats.GraphicRef;
         var boss = Scene.Find("Boss").transform as RectTransform;

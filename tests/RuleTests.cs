@@ -42,14 +42,8 @@ public class RuleTests : SceneTest
     public void Table_ATakenTableTakesNoOtherNPC()
     {
         var table = Get<Table>("Table");
-        Player.transform.position = new Vector3(-3, 0, 1.8f);
-        Press(KeyCode.E);
-        HoldOver(-5, -2);
-        Press(KeyCode.E);
-        Player.transform.position = new Vector3(3, 0, 1.8f);
-        Press(KeyCode.E);
-        HoldOver(-5, -2);
-        Press(KeyCode.E);
+        Carry(NPC1, -5, -2);
+        Carry(NPC2, -5, -2);
 
         Assert.False(NPC2._layingDown);
         Assert.Same(GrabbableManager.Instance.transform, NPC2.transform.parent);
@@ -62,11 +56,9 @@ public class RuleTests : SceneTest
     {
         Run(310);
         Assert.True(NPC2.Dead);
-        var item = PickUpItem();
+        var item = DropItemOn(NPC2);
         var breakEffect = ((ParticleSystem)Field(item, "_breakEffect")).gameObject;
         var healEffect = ((ParticleSystem)Field(item, "_healEffect")).gameObject;
-        HoldOver(3, 3);
-        Press(KeyCode.E);
         Run(1);
 
         Assert.True(item == null);
@@ -74,10 +66,7 @@ public class RuleTests : SceneTest
         Assert.True(healEffect == null);
         Assert.True(NPC2.Dead);
 
-        Player.transform.position = new Vector3(3, 0, 1.8f);
-        Press(KeyCode.E);
-        HoldOver(0, 14);
-        Press(KeyCode.E);
+        Carry(NPC2, 0, 14);
         Run(30);
         Assert.True(NPC2.gameObject.activeSelf);
         Assert.Null(NPC2.Stats.GraphicRef);
@@ -88,9 +77,7 @@ public class RuleTests : SceneTest
     {
         Scene.Set(Get<BattleField>("BattleField"), "_bossHp", 8);
         var won = Get<CanvasGroup>("WonPanel");
-        PickUpItem();
-        HoldOver(-3, 3);
-        Press(KeyCode.E);
+        DropItemOn(NPC1);
         for (int i = 0; i < 20000 && won.alpha < 1; i++)
         {
             Run(1);

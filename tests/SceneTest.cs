@@ -92,4 +92,26 @@ public abstract class SceneTest
         Assert.Same(Holder, item.transform.parent);
         return item;
     }
+
+    /// <summary>
+    /// The player picks the NPC up from just in front of it and drops it over the point.
+    /// </summary>
+    protected static void Carry(NPC npc, float x, float z)
+    {
+        Player.transform.position = npc.transform.position + new Vector3(0, -npc.transform.position.y, -1.2f);
+        Press(KeyCode.E);
+        HoldOver(x, z);
+        Press(KeyCode.E);
+    }
+
+    /// <summary>
+    /// The player drops the scavengers' first item on the NPC.
+    /// </summary>
+    protected static Item DropItemOn(NPC npc)
+    {
+        var item = PickUpItem();
+        HoldOver(npc.transform.position.x, npc.transform.position.z);
+        Press(KeyCode.E);
+        return item;
+    }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public static Vector2 right => new Vector2(1, 0);
         public float magnitude => MathF.Sqrt(x * x + y * y);
 
@@ -302,9 +301,6 @@ namespace UnityEngine
 
         public Vector3 min => center - size * 0.5f;
         public Vector3 max => center + size * 0.5f;
-
-        public bool Intersects(Bounds other) =>
-            min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y && min.z <= other.max.z && max.z >= other.min.z;
 
         /// <summary>
         /// Overlap with some depth; boxes that only touch do not overlap.

@@ -211,7 +211,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
     }
 
     public class Behaviour : Component

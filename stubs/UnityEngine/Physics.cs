@@ -97,13 +97,14 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic;
-        public bool useGravity = true;
-        public float mass = 1;
         public Vector3 velocity;
         public Vector3 angularVelocity;
 
+        /// <summary>
+        /// An impulse changes the velocity at once, a force over the frame; the mass is 1.
+        /// </summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
-            velocity += force / mass * (mode == ForceMode.Impulse ? 1 : Time.deltaTime);
+            velocity += force * (mode == ForceMode.Impulse ? 1 : Time.deltaTime);
     }
 
     public class Collision
@@ -211,7 +212,7 @@ namespace UnityEngine
             var solids = Solids();
             foreach (var body in EngineHost.Components<Rigidbody>().Where(b => !b.isKinematic && b.gameObject.activeInHierarchy))
             {
-                body.velocity += gravity * (body.useGravity ? deltaTime : 0);
+                body.velocity += gravity * deltaTime;
                 var collider = body.GetComponent<Collider>();
                 if (collider == null)
                 {
