@@ -29,7 +29,7 @@ namespace DG.Tweening
         /// <summary>
         /// False once the tween has completed or been killed.
         /// </summary>
-        public bool active { get; internal set; } = true;
+        internal bool _active = true;
 
         /// <summary>
         /// Takes the start values, as the tween starts playing.
@@ -169,7 +169,7 @@ namespace DG.Tweening
         public static int Kill(object targetOrId, bool complete = false)
         {
             var killed = _tweens.Where(t => Equals(t._id, targetOrId)).ToList();
-            killed.ForEach(t => t.active = false);
+            killed.ForEach(t => t._active = false);
             _tweens.RemoveAll(killed.Contains);
             return killed.Count;
         }
@@ -201,7 +201,7 @@ namespace DG.Tweening
                 tween.GoTo(tween._started ? tween._elapsed + deltaTime : deltaTime);
                 if (tween._elapsed >= tween._duration)
                 {
-                    tween.active = false;
+                    tween._active = false;
                     _tweens.Remove(tween);
                 }
             }
@@ -216,7 +216,7 @@ namespace DG.Tweening
 
         internal static IEnumerator WaitFor(Tween t)
         {
-            while (t.active)
+            while (t._active)
             {
                 yield return null;
             }

@@ -150,7 +150,7 @@ namespace UnityEngine
             }
         }
 
-        private static List<MonoBehaviour> Behaviours() => Components<MonoBehaviour>().ToList();
+        private static IEnumerable<MonoBehaviour> Behaviours() => Components<MonoBehaviour>();
 
         private static bool Runs(MonoBehaviour b) => !b._destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
