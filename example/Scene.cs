@@ -15,16 +15,26 @@ public static class Scene
     public static GameObject Find(string name) => EngineHost.Objects.FirstOrDefault(o => o.name == name);
 
     /// <summary>
-    /// Sets a field, serialized or not, as the inspector does; fields of base classes included.
+    /// A field of the target's class or of a base class, serialized or not, as the inspector
+    /// finds it.
     /// </summary>
-    public static T Set<T>(T target, string field, object value)
+    public static FieldInfo FieldOf(object target, string field)
     {
+        var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         var type = target.GetType();
-        while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) == null)
+        while (type.GetField(field, flags) == null)
         {
             type = type.BaseType;
         }
-        type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).SetValue(target, value);
+        return type.GetField(field, flags);
+    }
+
+    /// <summary>
+    /// Sets a field as the inspector does.
+    /// </summary>
+    public static T Set<T>(T target, string field, object value)
+    {
+        FieldOf(target, field).SetValue(target, value);
         return target;
     }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -27,15 +26,7 @@ public abstract class SceneTest
 
     protected static T Get<T>(string name) => Scene.Find(name).GetComponent<T>();
 
-    protected static object Field(object target, string name)
-    {
-        var type = target.GetType();
-        while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) == null)
-        {
-            type = type.BaseType;
-        }
-        return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).GetValue(target);
-    }
+    protected static object Field(object target, string name) => Scene.FieldOf(target, name).GetValue(target);
 
     protected static void Run(int frames, params KeyCode[] keys)
     {

@@ -164,8 +164,9 @@ namespace UnityEngine
         /// <summary>
         /// The colliders that stop moving things: enabled, solid, and with no rigidbody.
         /// </summary>
-        internal static List<Collider> Solids() =>
-            Active().Where(c => !c.isTrigger && !(c is CharacterController) && c.attachedRigidbody == null).ToList();
+        internal static List<Collider> Solids() => Active().Where(IsSolid).ToList();
+
+        private static bool IsSolid(Collider c) => !c.isTrigger && !(c is CharacterController) && c.attachedRigidbody == null;
 
         /// <summary>
         /// Moves the collider's object one axis at a time; where its box then overlaps a solid, it
@@ -209,7 +210,8 @@ namespace UnityEngine
         /// </summary>
         internal static void Step(float deltaTime)
         {
-            var solids = Solids();
+            var colliders = Active();
+            var solids = colliders.Where(IsSolid).ToList();
             foreach (var body in EngineHost.Components<Rigidbody>().Where(b => !b.isKinematic && b.gameObject.activeInHierarchy))
             {
                 body.velocity += gravity * deltaTime;
@@ -224,7 +226,6 @@ namespace UnityEngine
                 }
             }
 
-            var colliders = Active();
             var touching = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
             {
