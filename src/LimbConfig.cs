@@ -84,14 +84,15 @@ public class LimbConfig : MonoBehaviour
         }
         else
         {
+            transform.localScale = Vector3.one;
             limbSlot.Flip(false);
         }
 
-        _jointLinks = new JointLink[_joints.Length];
+        _jointLinks = new JointLink[Math.Min(_joints.Length, limbSlot.Joints.Length)];
         for (int i = 0; i < _joints.Length; i++)
         {
             // This checks the serialized _limbSlot, not the argument, so the two must be the same
-            // slot; joints past the slot's count keep a null link.
+            // slot; joints past the slot's count stay unlinked.
             if (i < _limbSlot.Joints.Length)
             {
                 _jointLinks[i] = new JointLink(_joints[i], limbSlot.Joints[i]);

@@ -111,7 +111,7 @@ public class LimbGrabbable : Grabbable
                 {
                     result = limbConnector;
                 }
-                else if (this.transform.position.DistanceXZ(pos) < this.transform.position.DistanceXZ(result.transform.position))
+                else if (this.transform.position.DistanceXZ(pos) < this.transform.position.DistanceXZ(result.Joints[0].position))
                 {
                     result = limbConnector;
                 }
@@ -123,6 +123,7 @@ public class LimbGrabbable : Grabbable
     public void Release()
     {
         RippedOff();
+        _connectorParent = null;
         base.Drop();
         // A released limb lies loose, free to be grabbed whatever its socket allowed.
         Available = true;
@@ -155,10 +156,12 @@ public class LimbGrabbable : Grabbable
         }
         else
         {
+            transform.localScale = Vector3.one;
             _connectorParent.Flip(false);
         }
 
-        _jointLinks = new JointLink[_joints.Length];
+        // Joints past the connector's count stay unlinked.
+        _jointLinks = new JointLink[Math.Min(_joints.Length, _connectorParent.Joints.Length)];
         for (int i = 0; i < _joints.Length; i++)
         {
             if (i < _connectorParent.Joints.Length)

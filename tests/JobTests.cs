@@ -167,6 +167,13 @@ public class JobTests : SceneTest
         Assert.Same(leftArm, right.Limb);
         Assert.Equal(-Vector3.one, leftArm.transform.localScale);
         Assert.Equal(-1, right.transform.localScale.z);
+
+        Player.transform.position = new Vector3(-3.8f, 0, -2);
+        Press(KeyCode.E);
+        HoldOver(-5.7f, -2);
+        Press(KeyCode.E);
+        Assert.Same(leftArm, left.Limb);
+        Assert.Equal(Vector3.one, leftArm.transform.localScale);
     }
 
     [Fact]
@@ -353,9 +360,12 @@ public class JobTests : SceneTest
         Assert.NotEqual(slot.Joints[1].position.ToString(), limbJoints[1].position.ToString());
 
         Scene.Set(limb, "_limbSlot", slot);
+        Scene.Set(limb, "_joints", limbJoints.Append(new GameObject("Joint").transform).ToArray());
+        Scene.Set(limb, "_swole", 2f);
         typeof(LimbConfig).GetMethod("Attach", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(limb, null);
         Run(1);
         Assert.Equal(slot.Joints[1].position.ToString(), limbJoints[1].position.ToString());
+        Assert.Equal(2f * Vector3.one, limbJoints[0].localScale);
     }
 
     [Fact]
