@@ -23,17 +23,21 @@ public static class CombineMeshes
 
         // UVs
         var uvA = new List<Vector4>();
-        // Only submesh 0 of A and UV channel 0 are kept; normals and other channels are not
-        // copied.
+        // Only submesh 0 of A and UV channel 0 are kept; other channels are not copied.
         meshA.GetUVs(0, uvA);
         var uvB = new List<Vector4>();
         meshB.GetUVs(0, uvB);
         uvA.AddRange(uvB);
 
+        // Normals
+        var normalsA = meshA.normals.ToList();
+        normalsA.AddRange(meshB.normals);
+
         var mesh = new Mesh();
         mesh.SetVertices(verticesA);
         mesh.SetTriangles(trianglesA, 0);
         mesh.SetUVs(0, uvA);
+        mesh.SetNormals(normalsA);
 
         return mesh;
     }

@@ -43,8 +43,9 @@ public class Gutter : MonoBehaviour
             vertices[0] -= d1 * _width;
             vertices[1] += d1 * _width;
             var d2 = DirPathElement(i + 1, _pathHolder);
-            vertices[2] -= d2 * _width;
-            vertices[3] += d2 * _width;
+            // The corners run round the quad, so the far end's two are pushed in the other order.
+            vertices[2] += d2 * _width;
+            vertices[3] -= d2 * _width;
 
             var mesh = QuadGenerator.Generate(vertices, Vector2Int.one, Vector3.zero, false);
 
@@ -78,8 +79,8 @@ public class Gutter : MonoBehaviour
     private Vector3 DirPathElement(int index, Transform _pathHolder)
     {
         Vector3 d = Vector3.zero;
-        // At the ends the side direction is the segment direction turned 90 degrees about the up
-        // axis.
+        // The side direction is the path's direction at the point, from the first point toward
+        // the last, turned 90 degrees about the up axis.
         if (index == 0)
         {
             var d1 = _pathHolder.GetChild(index + 1).position - _pathHolder.GetChild(index).position;
@@ -89,24 +90,24 @@ public class Gutter : MonoBehaviour
         }
         else if (index == _pathHolder.childCount - 1)
         {
-            var d1 = _pathHolder.GetChild(index - 1).position - _pathHolder.GetChild(index).position;
+            var d1 = _pathHolder.GetChild(index).position - _pathHolder.GetChild(index - 1).position;
             d1.y = 0;
             d += d1.normalized;
             d = Quaternion.AngleAxis(90, Vector3.up) * d;
         }
         else
         {
-            // Inside the path the two neighbour directions are added, which gives the bisector of
-            // the corner.
-            var d1 = _pathHolder.GetChild(index - 1).position - _pathHolder.GetChild(index).position;
+            // Inside the path the incoming and outgoing directions are added, which gives the
+            // path's mean direction at the corner.
+            var d1 = _pathHolder.GetChild(index).position - _pathHolder.GetChild(index - 1).position;
             d1.y = 0;
             d += d1.normalized;
             d1 = _pathHolder.GetChild(index + 1).position - _pathHolder.GetChild(index).position;
             d1.y = 0;
             d += d1.normalized;
+            d = Quaternion.AngleAxis(90, Vector3.up) * d;
         }
-        // Direction is kept flat; a straight interior point makes the sum zero, and normalizing
-        // zero returns zero.
+        // Direction is kept flat.
         d.y = 0;
         return d.normalized;
     }

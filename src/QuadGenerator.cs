@@ -66,6 +66,12 @@ public static class QuadGenerator
         var uvs = new List<Vector4>();
         var triangles = new List<int>();
         var normals = new List<Vector3>();
+        // The face's normal follows the winding below, which flipping reverses.
+        var normal = Vector3.Cross(points[3] - points[0], points[1] - points[0]).normalized;
+        if (flipOrientation)
+        {
+            normal = -normal;
+        }
 
         for (int i = 0; i < resolution.x; i++)
         {
@@ -94,7 +100,7 @@ public static class QuadGenerator
 
                 verts.Add(vertPos);
                 uvs.Add(new Vector4(uv.x, uv.y, 0, 0));
-                normals.Add(Vector3.forward);
+                normals.Add(normal);
             }
         }
 

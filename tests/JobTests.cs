@@ -296,6 +296,14 @@ public class JobTests : SceneTest
         mesh.GetUVs(0, uvs);
         Assert.Equal(2f, uvs[4].x - uvs[0].x, 4);
         Assert.Equal(uvs[0].x, uvs[1].x);
+        var vertices = mesh.vertices;
+        var triangles = mesh.triangles;
+        for (int i = 0; i < triangles.Length; i += 3)
+        {
+            // Every triangle, the bend's too, faces up and keeps the gutter's width.
+            var a = vertices[triangles[i]];
+            Assert.True(Vector3.Cross(vertices[triangles[i + 1]] - a, vertices[triangles[i + 2]] - a).y > 0.05f);
+        }
     }
 
     [Fact]
@@ -317,6 +325,8 @@ public class JobTests : SceneTest
         var flippedUvs = new List<Vector4>();
         flipped.GetUVs(0, flippedUvs);
         Assert.Equal(1 - uvs[0].x, flippedUvs[0].x);
+        Assert.Equal(-Vector3.up, grid.normals[0]);
+        Assert.Equal(Vector3.up, flipped.normals[0]);
 
         Run(1);
         var cameraQuad = QuadGenerator.GenerateCameraQuad(Camera.main);
@@ -328,6 +338,7 @@ public class JobTests : SceneTest
         var walls = QuadGenerator.Enclose(points, Vector3.up);
         Assert.Equal(16, walls.vertices.Length);
         Assert.Equal(24, walls.triangles.Length);
+        Assert.Equal(-Vector3.right, walls.normals[0]);
         Assert.Equal(walls.vertices.Select(v => v.ToString()), QuadGenerator.Enclose(points, points.Select(p => p + Vector3.up).ToArray()).vertices.Select(v => v.ToString()));
 
         var merged = CombineMeshes.MergeMeshes(grid, quad);

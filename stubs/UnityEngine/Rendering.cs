@@ -30,6 +30,7 @@ namespace UnityEngine
         private List<int> _triangles = new List<int>();
 
         public Vector3[] vertices => _vertices.ToArray();
+        public Vector3[] normals => _normals.ToArray();
         public int[] triangles => _triangles.ToArray();
 
         public int[] GetTriangles(int submesh) => triangles;
