@@ -28,8 +28,8 @@ public class LookAT : MonoBehaviour
         var fwd = (_target.position - transform.position);
         if (_remainHorizontal)
         {
-            // Zeroing x removes only the x component of the direction, not the height.
-            fwd.x = 0;
+            // Zeroing the height keeps the object upright, turning only about the up axis.
+            fwd.y = 0;
         }
         if (_flip)
         {

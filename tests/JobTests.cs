@@ -390,6 +390,9 @@ public class JobTests : SceneTest
         Assert.Equal(System.MathF.Sqrt(0.5f), spinner.forward.x, 2);
         var toCamera = (Camera.main.transform.position - hpHolder.position).normalized;
         Assert.Equal(1f, Vector3.Dot(hpHolder.forward, toCamera), 3);
+        Scene.Set(hpHolder.GetComponent<LookAT>(), "_remainHorizontal", true);
+        Run(1);
+        Assert.Equal(1f, Vector3.Dot(hpHolder.forward, new Vector3(toCamera.x, 0, toCamera.z).normalized), 3);
 
         Run(100);
         Assert.True(animator.GetBool(Animator.StringToHash("tPainJolt")) || animator.GetBool(Animator.StringToHash("tPainJolt2")));
