@@ -199,11 +199,11 @@ public class BattleField : MonoBehaviour
                     Sequence s = DOTween.Sequence().SetId(this);
                     // Both icons recoil 5% of the bar width apart, pause 0.3 s, then snap back to
                     // where they were.
-                    s.Append(npcRect.DOAnchorPosX(npcRect.anchoredPosition.x - _UIBarWidth * 0.05f, fightDuration)).SetEase(Ease.OutExpo);
-                    s.Join(_bossRect.DOAnchorPosX(_bossRect.anchoredPosition.x + _UIBarWidth * 0.05f, fightDuration)).SetEase(Ease.OutExpo);
+                    s.Append(npcRect.DOAnchorPosX(npcRect.anchoredPosition.x - _UIBarWidth * 0.05f, fightDuration).SetEase(Ease.OutExpo));
+                    s.Join(_bossRect.DOAnchorPosX(_bossRect.anchoredPosition.x + _UIBarWidth * 0.05f, fightDuration).SetEase(Ease.OutExpo));
                     s.AppendInterval(0.3f);
-                    s.Append(npcRect.DOAnchorPosX(npcX, fightDuration * 0.4f)).SetEase(Ease.OutExpo);
-                    s.Join(_bossRect.DOAnchorPosX(bossX, fightDuration * 0.4f)).SetEase(Ease.OutExpo);
+                    s.Append(npcRect.DOAnchorPosX(npcX, fightDuration * 0.4f).SetEase(Ease.OutExpo));
+                    s.Join(_bossRect.DOAnchorPosX(bossX, fightDuration * 0.4f).SetEase(Ease.OutExpo));
                     yield return s.WaitForCompletion();
 
                     // The hit chance rises with Balance: a value of 5 or less never hits, and 10

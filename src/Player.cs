@@ -63,8 +63,8 @@ public class Player : MonoBehaviour
         v.z = Mathf.Pow(Mathf.Abs(_velocity.z), 3) * (_velocity.z > 0 ? 1 : -1);
 
         var oldPos = transform.position;
-        // Normalizing keeps full speed in any direction, so the cubing shapes only direction.
-        var motion = (v).normalized * Time.deltaTime * _moveSpeed;
+        // Clamping to full speed keeps a diagonal from going faster, and leaves the slow start.
+        var motion = (v.magnitude > 1 ? v.normalized : v) * Time.deltaTime * _moveSpeed;
         if (!_controller.isGrounded)
         {
             // Simple gravity applied only while airborne.

@@ -28,7 +28,7 @@ public class JobTests : SceneTest
 
         Run(3, KeyCode.D);
         Assert.True(model.GetComponent<AnimatorWrapper>().Speed < 0.25f, "slow start");
-        Run(57, KeyCode.D);
+        Run(72, KeyCode.D);
 
         Assert.InRange(Player.transform.position.x, 3.5f, 4.5f);
         Assert.InRange(Player.transform.position.y, -0.01f, 0.01f);
