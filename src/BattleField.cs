@@ -120,9 +120,7 @@ public class BattleField : MonoBehaviour
         _npcs.Add(npc);
         // While fighting, the NPC exists only as an icon on the bar, so its 3D object is hidden.
         npc.gameObject.SetActive(false);
-        npc.Stats.GraphicRef = Instantiate(
-            _characterGraphicPrefab, _barRect)
-            .GetComponent<NPCGraphic>();
+        npc.Stats.GraphicRef = Instantiate(_characterGraphicPrefab, _barRect);
     }
 
     // Update is called once per frame
@@ -212,7 +210,7 @@ public class BattleField : MonoBehaviour
                     {
                         _bossHp -= first.Muscle;
                         _bossHPText.text = _bossHp.ToString() + "/" + _bossMaxHP.ToString();
-                        _bossHPImage.localScale = new Vector3((float)_bossHp / (float)_bossMaxHP, 1f, 1f);
+                        _bossHPImage.localScale = new Vector3((float)_bossHp / _bossMaxHP, 1f, 1f);
                     }
                     if (_bossHp <= 0)
                     {

@@ -36,7 +36,7 @@ public class Grabbable : MonoBehaviour
         // The object is snapped to the parent before being parented, then its local offset is
         // zeroed.
         transform.SetParent(parent, true);
-        transform.transform.localPosition = Vector3.zero;
+        transform.localPosition = Vector3.zero;
         Held = true;
     }
 

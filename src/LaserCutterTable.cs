@@ -15,7 +15,7 @@ public class LaserCutterTable : Table
         _busy = true;
         _npc.Available = false;
         _npc.EnableLimbReplacing(false);
-        base.StartCoroutine(LaserCutterRoutine());
+        StartCoroutine(LaserCutterRoutine());
     }
 
     public override void Remove(NPC npc)
