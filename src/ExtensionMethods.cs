@@ -9,7 +9,7 @@ public static class ExtensionMethods
 		// Position is set in world space, while rotation and scale are set locally.
 		trans.position = Vector3.zero;
 		trans.localRotation = Quaternion.identity;
-		trans.localScale = new Vector3(1, 1, 1);
+		trans.localScale = Vector3.one;
 	}
 
 	public static float DistanceXZ(this Vector3 a, Vector3 b)

@@ -110,7 +110,7 @@ public class NPC : Grabbable
         // Each arrival resets health to full and starts bleeding again.
         _bleeding = true;
         transform.position = pos;
-        _hpBar.transform.localScale = new Vector3(1, 1, 1);
+        _hpBar.transform.localScale = Vector3.one;
         for (int i = 0; i < _limbHolders.Length; i++)
         {
             // Each limb has a one in four chance of being removed on arrival, so some come in
