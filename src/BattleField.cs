@@ -190,18 +190,17 @@ public class BattleField : MonoBehaviour
                 if (NPCInRangeForBattle(first))
                 {
                     _fightInProgress = true;
-                    float fightDuration = _fightStepDuration;
                     // Stops any running march or boss step so their tweens do not fight the clash
                     // animation.
                     DOTween.Kill(this);
                     Sequence s = DOTween.Sequence().SetId(this);
                     // Both icons recoil 5% of the bar width apart, pause 0.3 s, then snap back to
                     // where they were.
-                    s.Append(npcRect.DOAnchorPosX(npcRect.anchoredPosition.x - _UIBarWidth * 0.05f, fightDuration).SetEase(Ease.OutExpo));
-                    s.Join(_bossRect.DOAnchorPosX(_bossRect.anchoredPosition.x + _UIBarWidth * 0.05f, fightDuration).SetEase(Ease.OutExpo));
+                    s.Append(npcRect.DOAnchorPosX(npcRect.anchoredPosition.x - _UIBarWidth * 0.05f, _fightStepDuration).SetEase(Ease.OutExpo));
+                    s.Join(_bossRect.DOAnchorPosX(_bossRect.anchoredPosition.x + _UIBarWidth * 0.05f, _fightStepDuration).SetEase(Ease.OutExpo));
                     s.AppendInterval(0.3f);
-                    s.Append(npcRect.DOAnchorPosX(npcX, fightDuration * 0.4f).SetEase(Ease.OutExpo));
-                    s.Join(_bossRect.DOAnchorPosX(bossX, fightDuration * 0.4f).SetEase(Ease.OutExpo));
+                    s.Append(npcRect.DOAnchorPosX(npcX, _fightStepDuration * 0.4f).SetEase(Ease.OutExpo));
+                    s.Join(_bossRect.DOAnchorPosX(bossX, _fightStepDuration * 0.4f).SetEase(Ease.OutExpo));
                     yield return s.WaitForCompletion();
 
                     // The hit chance rises with Balance: a value of 5 or less never hits, and 10
