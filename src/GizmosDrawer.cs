@@ -55,7 +55,7 @@ public class GizmosDrawer : MonoBehaviour
         }
     }
 
-    public void AddShpere(Vector3 point, float radius, float duration, Color color)
+    public void AddSphere(Vector3 point, float radius, float duration, Color color)
     {
         var obj = new GizmoObject();
         obj.Color = color;

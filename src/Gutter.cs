@@ -76,21 +76,21 @@ public class Gutter : MonoBehaviour
         }
     }
 
-    private Vector3 DirPathElement(int index, Transform _pathHolder)
+    private Vector3 DirPathElement(int index, Transform pathHolder)
     {
         Vector3 d = Vector3.zero;
         // The side direction is the path's direction at the point, from the first point toward
         // the last, turned 90 degrees about the up axis.
         if (index == 0)
         {
-            var d1 = _pathHolder.GetChild(index + 1).position - _pathHolder.GetChild(index).position;
+            var d1 = pathHolder.GetChild(index + 1).position - pathHolder.GetChild(index).position;
             d1.y = 0;
             d += d1.normalized;
             d = Quaternion.AngleAxis(90, Vector3.up) * d;
         }
-        else if (index == _pathHolder.childCount - 1)
+        else if (index == pathHolder.childCount - 1)
         {
-            var d1 = _pathHolder.GetChild(index).position - _pathHolder.GetChild(index - 1).position;
+            var d1 = pathHolder.GetChild(index).position - pathHolder.GetChild(index - 1).position;
             d1.y = 0;
             d += d1.normalized;
             d = Quaternion.AngleAxis(90, Vector3.up) * d;
@@ -99,10 +99,10 @@ public class Gutter : MonoBehaviour
         {
             // Inside the path the incoming and outgoing directions are added, which gives the
             // path's mean direction at the corner.
-            var d1 = _pathHolder.GetChild(index).position - _pathHolder.GetChild(index - 1).position;
+            var d1 = pathHolder.GetChild(index).position - pathHolder.GetChild(index - 1).position;
             d1.y = 0;
             d += d1.normalized;
-            d1 = _pathHolder.GetChild(index + 1).position - _pathHolder.GetChild(index).position;
+            d1 = pathHolder.GetChild(index + 1).position - pathHolder.GetChild(index).position;
             d1.y = 0;
             d += d1.normalized;
             d = Quaternion.AngleAxis(90, Vector3.up) * d;

@@ -401,7 +401,7 @@ public class JobTests : SceneTest
         Assert.True(animator.GetBool(Animator.StringToHash("bHoldingStuff")));
 
         var gizmos = (System.Collections.IList)Field(GizmosDrawer.Instance, "gizmos");
-        GizmosDrawer.Instance.AddShpere(Vector3.zero, 1, 0.5f, Color.red);
+        GizmosDrawer.Instance.AddSphere(Vector3.zero, 1, 0.5f, Color.red);
         Run(20);
         Assert.Equal(1, gizmos.Count);
         Run(20);
